@@ -1,0 +1,11 @@
+using ModuleShared;
+
+namespace SpaceEngineersModule
+{
+    class WebMethods : WebMethodsBase
+    {
+        public WebMethods() : base()
+        {
+        }
+    }
+}
