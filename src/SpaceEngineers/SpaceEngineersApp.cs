@@ -59,7 +59,7 @@ namespace SpaceEngineersModule
             }
         }
 
-        [MessageHandler(@"User left(.+)")]
+        [MessageHandler(@"User left (.+)")]
         internal bool UserLeft(Match match)
         {
             Users.Remove(Users.Where(i => i.Name == match.Groups[1].Value).FirstOrDefault());
@@ -222,6 +222,7 @@ namespace SpaceEngineersModule
 
         public void WriteLine(string message)
         {
+            ApplicationProcess.StandardInput.WriteLine(message);
         }
 
         #endregion

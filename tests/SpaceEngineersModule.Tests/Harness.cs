@@ -5,6 +5,7 @@ using System.Threading;
 using ModuleShared;
 using SpaceEngineersModule;
 using steamcmdplugin;
+using Xunit;
 
 namespace SpaceEngineersModule.Tests
 {
@@ -25,6 +26,12 @@ namespace SpaceEngineersModule.Tests
             Module.Init(out IApplicationWrapper app, out _);
             App = (SpaceEngineersApp)app;
             Module.PostInit();
+        }
+
+        public void StartServer()
+        {
+            Assert.True(((IApplicationWrapper)App).Start().Status);
+            Assert.True(WaitFor(() => App.State == ApplicationState.Ready));
         }
 
         public static bool WaitFor(Func<bool> condition)

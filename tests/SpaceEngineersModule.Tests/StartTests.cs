@@ -11,8 +11,7 @@ namespace SpaceEngineersModule.Tests
         {
             using var h = new Harness();
 
-            Assert.True(((IApplicationWrapper)h.App).Start().Status);
-            Assert.True(Harness.WaitFor(() => h.App.State == ApplicationState.Ready));
+            h.StartServer();
             var cfg = File.ReadAllText(h.App.CfgPath);
             Assert.Contains("<ServerName>Powered by AMP</ServerName>", cfg);
             Assert.Matches("<PremadeCheckpointPath>[^<]*Star System</PremadeCheckpointPath>", cfg);

@@ -1,0 +1,37 @@
+using System.Linq;
+using ModuleShared;
+using Xunit;
+
+namespace SpaceEngineersModule.Tests
+{
+    public class ConsoleTests
+    {
+        [Fact]
+        public void ALineWrittenToTheConsoleComesBackAsTheServersOutput()
+        {
+            using var h = new Harness();
+            h.StartServer();
+
+            ((IHasWriteableConsole)h.App).WriteLine("say hello");
+            Assert.True(Harness.WaitFor(() => h.App.ConsoleEntries.Any(e => e.Source == "Console" && e.Contents == "say hello")));
+        }
+
+        [Fact]
+        public void AJoinListsThePlayerAndUserLeftTakesHimOff()
+        {
+            using var h = new Harness();
+            h.StartServer();
+            SimpleUser joined = null;
+            h.App.UserJoins += (s, e) => joined = e.User;
+
+            h.App.WriteLine("OnConnectedClient Bob attempt");
+            h.App.WriteLine("Server ValidateAuthTicketResponse (k_EAuthSessionResponseOK), owner: 76561198000000001");
+            Assert.True(Harness.WaitFor(() => joined != null));
+            var user = Assert.Single(h.App.Users);
+            Assert.Equal(("Bob", "76561198000000001"), (user.Name, user.Id));
+
+            h.App.WriteLine("User left Bob");
+            Assert.True(Harness.WaitFor(() => h.App.Users.Count == 0));
+        }
+    }
+}
