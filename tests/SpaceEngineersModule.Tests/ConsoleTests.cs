@@ -17,6 +17,17 @@ namespace SpaceEngineersModule.Tests
         }
 
         [Fact]
+        public void UnhandledOutputBecomesAConsoleEntryAndGameReadyGoesToItsHandler()
+        {
+            using var h = new Harness();
+            h.StartServer();
+
+            Assert.Contains(h.App.ConsoleEntries, e => e.Source == "Console" && e.Contents == "Server name: Powered by AMP");
+            Assert.Contains("[ConsoleOutput] Server name: Powered by AMP", h.Log.ToString());
+            Assert.DoesNotContain(h.App.ConsoleEntries, e => e.Contents == "Game ready");
+        }
+
+        [Fact]
         public void AJoinListsThePlayerAndUserLeftTakesHimOff()
         {
             using var h = new Harness();

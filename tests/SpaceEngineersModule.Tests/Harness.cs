@@ -18,11 +18,11 @@ namespace SpaceEngineersModule.Tests
         public readonly ModuleMain Module;
         public readonly SpaceEngineersApp App;
 
-        public Harness(string steamCmdPath = null)
+        public Harness(string steamCmdPath = "steamcmd")
         {
             Config = new HostConfigSerializer(Path.Combine(Dir, "settings.json"));
             Module = new ModuleMain(new HostLogger(Log), Config, SupportedOS.Windows, new HostTaskManager(), new HostFeatureManager(new Steamcmdhelper()));
-            Module.settings.SpaceEngineers.SteamCMDPath = steamCmdPath ?? Path.Combine(Dir, "steamcmd");
+            Module.settings.SpaceEngineers.SteamCMDPath = Path.Combine(Dir, steamCmdPath);
             Module.Init(out IApplicationWrapper app, out _);
             App = (SpaceEngineersApp)app;
             Module.PostInit();
