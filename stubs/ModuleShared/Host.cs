@@ -1,7 +1,6 @@
 // Stand-in for the parts that AMP itself hands a module (logger, config serializer, task and feature managers)
 // and for its settings page's change of a setting; used by the host stand-in (stubs/AMPHost) and the tests.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -91,7 +90,7 @@ namespace ModuleShared
                     var type = field.FieldType;
                     var parsed = type.IsEnum ? Enum.Parse(type, value, true) : Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
                     field.SetValue(section, parsed);
-                    section.RaiseSettingModified(node);
+                    section.RaiseSettingModified();
                     config.Save(store);
                     return parsed;
                 }

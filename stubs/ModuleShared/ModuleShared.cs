@@ -114,20 +114,14 @@ namespace ModuleShared
     {
         public event EventHandler<SettingModifiedEventArgs> SettingModified;
 
-        internal void RaiseSettingModified(string name)
+        internal void RaiseSettingModified()
         {
-            SettingModified.InvokeSafe(this, new SettingModifiedEventArgs(name));
+            SettingModified.InvokeSafe(this, new SettingModifiedEventArgs());
         }
     }
 
     public class SettingModifiedEventArgs : EventArgs
     {
-        public readonly string Name;
-
-        public SettingModifiedEventArgs(string name)
-        {
-            Name = name;
-        }
     }
 
     #endregion
@@ -246,14 +240,13 @@ namespace ModuleShared
     public class RunningTask
     {
         public readonly string Name;
-        public double Progress;
 
         public RunningTask(string name)
         {
             Name = name;
         }
 
-        public static RunningTask Success { get { return new RunningTask("") { Progress = 100 }; } }
+        public static RunningTask Success { get { return new RunningTask(""); } }
     }
 
     public class AMPProcess : Process

@@ -27,7 +27,6 @@ namespace ModuleShared
             {
                 using (var client = new HttpClient(handler))
                 {
-                    client.DefaultRequestHeaders.UserAgent.TryParseAdd(githubIdentifier);
                     using (var response = await client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead))
                     {
                         response.EnsureSuccessStatusCode();
@@ -38,7 +37,6 @@ namespace ModuleShared
                         }
                     }
                 }
-                task.Progress = 100;
                 return true;
             }
             catch (Exception)

@@ -57,7 +57,6 @@ namespace steamcmdplugin
                 return task;
             }
             Output($"Success! App '{CurrentApp.AppID}' fully installed.");
-            task.Progress = 100;
             UpdateProgressChange.InvokeSafe(this, new UpdateProgressChangedEventArgs { Finished = true });
             return task;
         }
