@@ -256,9 +256,14 @@ namespace ModuleShared
     public abstract class AppServerBase : IHasReadableConsole
     {
         private readonly List<ConsoleEntry> entries = new List<ConsoleEntry>();
+        private readonly List<(MethodInfo Method, MessageHandler Handler)> handlers;
 
         protected AppServerBase(ILogger log)
         {
+            handlers = GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .Select(m => (m, m.GetCustomAttribute<MessageHandler>()))
+                .Where(h => h.Item2 != null)
+                .ToList();
         }
 
         public ApplicationState State { get; set; }
@@ -274,11 +279,10 @@ namespace ModuleShared
         // Runs each [MessageHandler] method whose pattern matches the line; true when one of them took it.
         protected bool ProcessOutput(string line)
         {
-            foreach (var method in GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            foreach (var (method, handler) in handlers)
             {
-                var handler = method.GetCustomAttribute<MessageHandler>();
-                var match = handler?.Pattern.Match(line);
-                if (match != null && match.Success && (bool)method.Invoke(this, new object[] { match }))
+                var match = handler.Pattern.Match(line);
+                if (match.Success && (bool)method.Invoke(this, new object[] { match }))
                 {
                     return true;
                 }
