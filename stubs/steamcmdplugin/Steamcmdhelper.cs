@@ -45,8 +45,9 @@ namespace steamcmdplugin
                 foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
                 {
                     var relative = Path.GetRelativePath(source, file);
-                    Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(target, relative)));
-                    File.Copy(file, Path.Combine(target, relative), true);
+                    var destination = Path.Combine(target, relative);
+                    Directory.CreateDirectory(Path.GetDirectoryName(destination));
+                    File.Copy(file, destination, true);
                     Output($"Installed {relative}");
                 }
             }
