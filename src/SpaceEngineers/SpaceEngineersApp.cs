@@ -181,12 +181,14 @@ namespace SpaceEngineersModule
             string targetPath = Path.Combine(WorkingDir, Path.GetFileName(TorchServerURL));
             if (!await Utilities.DownloadFileWithProgressAsync(TorchServerURL, targetPath, task, trustAnyCertificate: false, githubIdentifier: "CaldaNix/AMP_DLM"))
             {
+                State = ApplicationState.Failed;
                 return;
             }
             using (ZipFile zip = new ZipFile(targetPath))
             {
                 await zip.ExtractAllAsync(WorkingDir, ExtractExistingFileAction.OverwriteSilently);
             }
+            State = ApplicationState.Stopped;
         }
         #endregion
 

@@ -17,7 +17,7 @@ namespace SpaceEngineersModule.Tests
     public class TorchTests
     {
         [Fact]
-        public void UpdateWithTorchDownloadsAndExtractsTorchServer()
+        public void UpdateWithTorchDownloadsAndExtractsTorchServerThenEndsStoppedOrFailed()
         {
             var host = new Uri(SpaceEngineersApp.TorchServerURL).Host;
             using var key = RSA.Create(2048);
@@ -48,6 +48,11 @@ namespace SpaceEngineersModule.Tests
 
                 h.App.Update();
                 Assert.True(Harness.WaitFor(() => File.Exists(Path.Combine(h.App.WorkingDir, "Torch.Server.exe"))));
+                Assert.True(Harness.WaitFor(() => h.App.State == ApplicationState.Stopped));
+
+                proxy.Stop();
+                h.App.Update();
+                Assert.True(Harness.WaitFor(() => h.App.State == ApplicationState.Failed));
             }
             finally
             {
