@@ -428,7 +428,7 @@ namespace SpaceEngineersModule
 
             [WebSetting("Procedural Density")]
             [XmlElement(ElementName = "ProceduralDensity")]
-            public float ProceduralDensity = (float)0.4;
+            public float ProceduralDensity = 0.4F;
 
             [WebSetting("Enable Oxygen Pressurization")]
             [XmlElement(ElementName = "EnableOxygenPressurization")]
@@ -460,7 +460,7 @@ namespace SpaceEngineersModule
 
             [WebSetting("Sun Rotation Interval Minutes")]
             [XmlElement(ElementName = "SunRotationIntervalMinutes")]
-            public float SunRotationIntervalMinutes = (float)119.99999;
+            public float SunRotationIntervalMinutes = 119.99999F;
 
             [WebSetting("Enable Jetpack")]
             [XmlElement(ElementName = "EnableJetpack")]
@@ -552,7 +552,7 @@ namespace SpaceEngineersModule
 
             [WebSetting("Deposits Count Coefficient")]
             [XmlElement(ElementName = "DepositsCountCoefficient")]
-            public float DepositsCountCoefficient = (float)1.125;
+            public float DepositsCountCoefficient = 1.125F;
 
             [WebSetting("Deposit Size Denominator")]
             [XmlElement(ElementName = "DepositSizeDenominator")]
@@ -560,7 +560,7 @@ namespace SpaceEngineersModule
 
             [WebSetting("Harvest Ratio Multiplier")]
             [XmlElement(ElementName = "HarvestRatioMultiplier")]
-            public float HarvestRatioMultiplier = (float)0.85;
+            public float HarvestRatioMultiplier = 0.85F;
 
             [WebSetting("Trade Factions Count")]
             [XmlElement(ElementName = "TradeFactionsCount")]
@@ -657,13 +657,13 @@ namespace SpaceEngineersModule
             public string IP = IPAddress.Any.ToString();
 
             [WebSetting("Server Port", "What port should the server listen on?", unit: "UDP")]
-            [ProvisionSetting("Server Port", "UDPPort", (object) 27016)]
+            [ProvisionSetting("Server Port", "UDPPort", 27016)]
             [XmlElement(ElementName = "ServerPort")]
             [RelatedSetting(nameof(IP))]
             public int ServerPort = 27016;
 
             [WebSetting("API Port", "What port should the server listen on for its API?", unit: "UDP")]
-            [ProvisionSetting("API Port", "UDPPort", (object) 27020)]
+            [ProvisionSetting("API Port", "UDPPort", 27020)]
             [XmlElement(ElementName = "RemoteApiPort")]
             [RelatedSetting(nameof(IP))]
             public int RemoteApiPort = 27020;
@@ -674,7 +674,7 @@ namespace SpaceEngineersModule
             public string RemoteSecurityKey = "";
 
             [WebSetting("Steam Port", "What port should the server be queryable on?", unit: "UDP")]
-            [ProvisionSetting("Steam Query Port", "UDPPort", (object) 8766)]
+            [ProvisionSetting("Steam Query Port", "UDPPort", 8766)]
             [XmlElement(ElementName = "SteamPort")]
             public int SteamPort = 8766;
 
