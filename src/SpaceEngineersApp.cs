@@ -362,11 +362,11 @@ namespace SpaceEngineersModule
 
             State = ApplicationState.Starting;
 
-            var appDir = Path.Combine(Path.Combine(module.settings.SpaceEngineers.SteamCMDPath, AppID.ToString()), ServerAppPath[module.os]);
-            if (!File.Exists(appDir))
+            var appPath = Path.Combine(Path.Combine(module.settings.SpaceEngineers.SteamCMDPath, AppID.ToString()), ServerAppPath[module.os]);
+            if (!File.Exists(appPath))
             {
                 State = ApplicationState.Failed;
-                module.log.Warning($"{ApplicationName} is not installed (looking for {appDir})");
+                module.log.Warning($"{ApplicationName} is not installed (looking for {appPath})");
                 return ActionResult.FailureReason("Application not installed");
             }
 
